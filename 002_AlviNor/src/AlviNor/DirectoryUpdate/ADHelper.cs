@@ -234,7 +234,7 @@ namespace AlviNor.DirectoryUpdate
         //Used to get a Schema Naming Context based on a DomainController and DomainName
         private static string GetLdapPath(string domainCtrl, string domainName)
         {
-            // For "dc01" and "corp.example.com" this builds "dc01/DC=corp;DC=example;DC=com".
+            // For "dc01" and "corp.example.com" this builds "dc01/DC=corp,DC=example,DC=com".
             string ret="";
             string s = domainName;
             char[] splitter = {char.Parse(".")};
@@ -245,7 +245,7 @@ namespace AlviNor.DirectoryUpdate
             for (int i = 0; i < arrScope.Length; i++)
             {
                 if(i != (arrScope.Length - 1))
-                    ret += "DC=" + arrScope[i] + ";";
+                    ret += "DC=" + arrScope[i] + ",";
                 else
                     ret += "DC=" + arrScope[i];
             }
