@@ -48,6 +48,7 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
+			GetDataFromRegistry();
       
 			txtDomainCtrl.Focus();
 
@@ -471,7 +472,8 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 
 		/// <summary>
 		/// WriteToRegistry shows its own message box on failure and does not rethrow, so the wizard
-		/// still closes after a failed save. InstallDate is stored encrypted, as is the password.
+		/// still closes after a failed save. Organization and InstallDate are stored encrypted, as is the
+		/// password.
 		/// </summary>
 		private void WriteToRegistry()
 		{
@@ -481,6 +483,8 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 
 			string isoDateTime="";
 
+			string encryptedOrg="";
+
 			try 
 			{
 				// Only the password is trimmed before encryption. A password with leading or
@@ -488,6 +492,7 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 				// text.
 				encryptedPwd = Utilities.GetEncryptedString(txtPwd.Text.Trim());
 				isoDateTime = Utilities.GetEncryptedString(DateTime.Now.ToString("s"));
+				encryptedOrg = Utilities.GetEncryptedString(_orgName);
 
 				RegistryKey regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\AlviNor\DirectoryUpdate",true);
 
@@ -498,7 +503,7 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 				regKey.SetValue("DomainName", txtDomainName.Text.Trim());
 				regKey.SetValue("ADUser", txtServiceAcct.Text.Trim());
 				regKey.SetValue("ADPwd", encryptedPwd);
-				regKey.SetValue("Organization", _orgName);
+				regKey.SetValue("Organization", encryptedOrg);
 				regKey.SetValue("InstallDate", isoDateTime);
 
 				regKey.Close();
