@@ -69,12 +69,20 @@ namespace System.DirectoryServices
 				if (_connection == null)
 				{
 					LdapConnection connection = new LdapConnection();
-					Call(delegate
+					try
 					{
-						connection.Connect(Server, 389);
-						connection.Bind(LdapConnection.Ldap_V3, Username, Password);
-						return connection;
-					});
+						Call(delegate
+						{
+							connection.Connect(Server, 389);
+							connection.Bind(LdapConnection.Ldap_V3, Username, Password);
+							return connection;
+						});
+					}
+					catch (COMException)
+					{
+						Unbind(connection);
+						throw;
+					}
 					_connection = connection;
 				}
 				return _connection;
@@ -124,16 +132,27 @@ namespace System.DirectoryServices
 
 		public void Dispose()
 		{
+			if (_connection != null)
+				Unbind(_connection);
+			_connection = null;
+		}
+
+		/// <summary>
+		/// An unbind lets the server end the connection, so Novell's reader thread stops by itself;
+		/// its Disconnect, also called by its finalizer, aborts that thread, which Mono fails to do
+		/// inside ASP.NET.
+		/// </summary>
+		private static void Unbind(LdapConnection connection)
+		{
+			GC.SuppressFinalize(connection);
 			try
 			{
-				if (_connection != null)
-					_connection.Disconnect();
+				if (connection.Connected)
+					connection.SendRequest(new LdapUnbindRequest(null), null);
 			}
-			catch (NullReferenceException)
+			catch (LdapException)
 			{
-				// Novell's Disconnect at times trips over its own reader thread ending the connection.
 			}
-			_connection = null;
 		}
 
 		/// <summary>

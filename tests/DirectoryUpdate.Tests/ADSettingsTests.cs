@@ -77,7 +77,7 @@ public class ADSettingsTests : IDisposable
 		Assert.False(Control<Button>("btnNext").Enabled);
 
 		Fill("127.0.0.1", Hosts.ServiceAccount, "wrong");
-		Assert.True(Click("btnTest").StartsWith("Logon failure"));
+		Assert.StartsWith("Logon failure", Click("btnTest"));
 		Assert.False(Control<Button>("btnNext").Enabled);
 	}
 

@@ -1,0 +1,1 @@
+<%@ Application Inherits="DirectoryUpdate.Global" Language="C#" %>
