@@ -443,9 +443,7 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 						if (encryptedPwd != "")
 						{
 							byte[] _encByte = Convert.FromBase64String(encryptedPwd);
-							// ASCII decoding turns any byte above 127 into '?'. Non-ASCII
-							// passwords therefore come back changed.
-							_pwd = System.Text.Encoding.ASCII.GetString(dp1.Decrypt(_encByte, null));
+							_pwd = System.Text.Encoding.UTF8.GetString(dp1.Decrypt(_encByte, null));
 						}
 						else
 							_pwd = "";

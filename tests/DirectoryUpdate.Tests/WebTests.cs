@@ -7,6 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using AlviNor.DirectoryUpdate;
+using Microsoft.Win32;
 using Xunit;
 
 /// <summary>
@@ -92,6 +93,16 @@ public class WebTests
 		SignIn(@"CORP\jdoe", "User#2026pw");
 		Assert.Equal("/default.aspx", address.AbsolutePath);
 		Assert.Contains("Jane Doe", page);
+	}
+
+	[Fact]
+	public void ShowsAFailureAsText()
+	{
+		RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\AlviNor\DirectoryUpdate", true);
+		key.DeleteValue("DomainName");
+		key.Close();
+		Get("Login.aspx");
+		Assert.Matches("<span id=\"lblError\">An error occured:<br><br>[^<]+<br><br>[^<]+</span>", page);
 	}
 
 	[Fact]

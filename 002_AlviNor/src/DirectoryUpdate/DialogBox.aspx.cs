@@ -16,9 +16,9 @@ namespace DirectoryUpdate
 	{
 		#region FIELDS
 		/// <summary>
-		/// Static, so it is shared by all requests. Each message loader sets it.
+		/// Each message loader sets it for its own request.
 		/// </summary>
-		protected static string pageTitle = "";
+		protected string pageTitle = "";
 		protected System.Web.UI.WebControls.Label lblErrorMsg;
 		protected System.Web.UI.WebControls.Label lblMessage;
 		#endregion
@@ -59,7 +59,7 @@ namespace DirectoryUpdate
 			}
 			catch (Exception ex)
 			{
-				lblErrorMsg.Text = "An error occured:<br><br>" + ex.Message + "<br><br>" + ex.StackTrace;
+				lblErrorMsg.Text = "An error occured:<br><br>" + Server.HtmlEncode(ex.Message) + "<br><br>" + Server.HtmlEncode(ex.StackTrace);
 			}			
 		}
 

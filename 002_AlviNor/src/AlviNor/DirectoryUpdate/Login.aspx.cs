@@ -77,8 +77,8 @@ namespace AlviNor.DirectoryUpdate
 
 		private void ShowErrorMsg(Exception exception)
 		{
-			string msg = "An error occured:<br><br>" + exception.Message + "<br><br>" +
-				exception.StackTrace;
+			string msg = "An error occured:<br><br>" + Server.HtmlEncode(exception.Message) + "<br><br>" +
+				Server.HtmlEncode(exception.StackTrace);
 
 			lblError.Text = msg;
 		}
@@ -87,7 +87,7 @@ namespace AlviNor.DirectoryUpdate
 		{
 			string domain	 = lblDomain.Text;
 			string username = txtUserName.Text.Trim();
-			string password = txtPassword.Text.Trim();
+			string password = txtPassword.Text;
 
 			// A name in the form "a\b" overrides the domain, giving domain "a" and user "b".
 			if (Utilities.IsDomainLogin(username))

@@ -31,7 +31,7 @@ namespace AlviNor.DirectoryUpdate
 			string output = "";
 			
 			DataProtector prot = new DataProtector(DataProtector.Store.USE_MACHINE_STORE);	
-			clearText = System.Text.Encoding.ASCII.GetBytes(input);
+			clearText = System.Text.Encoding.UTF8.GetBytes(input);
 			output = Convert.ToBase64String(prot.Encrypt(clearText, null));
 
 			return output;
@@ -45,7 +45,7 @@ namespace AlviNor.DirectoryUpdate
 			
 			DataProtector prot = new DataProtector(DataProtector.Store.USE_MACHINE_STORE);	
 			Byte[] cipherText = Convert.FromBase64String(encVal);
-			output = System.Text.Encoding.ASCII.GetString(prot.Decrypt(cipherText, null));
+			output = System.Text.Encoding.UTF8.GetString(prot.Decrypt(cipherText, null));
 			
             return output;
         }
@@ -53,14 +53,25 @@ namespace AlviNor.DirectoryUpdate
         public static string GetRegistryValue(string Key)
         { 
             RegistryKey rootKey = Registry.LocalMachine.OpenSubKey("SOFTWARE");
-            RegistryKey softKey = rootKey.OpenSubKey("AlviNor");
-            RegistryKey appKey = softKey.OpenSubKey("DirectoryUpdate");
+            RegistryKey softKey = null;
+            RegistryKey appKey = null;
+            string retVal;
 
-            string retVal = appKey.GetValue(Key).ToString();
+            try
+            {
+                softKey = rootKey.OpenSubKey("AlviNor");
+                appKey = softKey.OpenSubKey("DirectoryUpdate");
 
-            appKey.Close();
-            softKey.Close();
-            rootKey.Close();
+                retVal = appKey.GetValue(Key).ToString();
+            }
+            finally
+            {
+                if (appKey != null)
+                    appKey.Close();
+                if (softKey != null)
+                    softKey.Close();
+                rootKey.Close();
+            }
 
             return retVal;
         }

@@ -187,7 +187,7 @@ namespace AlviNor.DirectoryUpdate
 			msg = "An error occured:<br><br>" + message;
 
 			if (exception != null)
-				msg += exception.Message + "<br><br>" + exception.StackTrace;
+				msg += Server.HtmlEncode(exception.Message) + "<br><br>" + Server.HtmlEncode(exception.StackTrace);
 			
 		    lblError.Text = msg;
 			errorDiv.Visible = true;
@@ -640,7 +640,7 @@ namespace AlviNor.DirectoryUpdate
 		private void SignOut()
 		{
 			FormsAuthentication.SignOut();
-			Response.Redirect(Request.UrlReferrer.ToString(), true);
+			Response.Redirect(Request.UrlReferrer == null ? Request.RawUrl : Request.UrlReferrer.ToString(), true);
 		}
 
 		private void btnUpdate_Click(object sender, System.EventArgs e)
