@@ -175,6 +175,7 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 			this.txtServiceAcct.Text = "";
 			this.txtServiceAcct.WordWrap = false;
 			this.txtServiceAcct.Validating += new System.ComponentModel.CancelEventHandler(this.txtUserID_Validating);
+			this.txtServiceAcct.TextChanged += new System.EventHandler(this.txtSetting_TextChanged);
 			// 
 			// lblPwd
 			// 
@@ -197,6 +198,7 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 			this.txtPwd.TabIndex = 4;
 			this.txtPwd.Text = "";
 			this.txtPwd.WordWrap = false;
+			this.txtPwd.TextChanged += new System.EventHandler(this.txtSetting_TextChanged);
 			// 
 			// lblDomainName
 			// 
@@ -218,6 +220,7 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 			this.txtDomainName.TabIndex = 2;
 			this.txtDomainName.Text = "";
 			this.txtDomainName.WordWrap = false;
+			this.txtDomainName.TextChanged += new System.EventHandler(this.txtSetting_TextChanged);
 			// 
 			// txtDomainCtrl
 			// 
@@ -229,6 +232,7 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 			this.txtDomainCtrl.TabIndex = 1;
 			this.txtDomainCtrl.Text = "";
 			this.txtDomainCtrl.WordWrap = false;
+			this.txtDomainCtrl.TextChanged += new System.EventHandler(this.txtSetting_TextChanged);
 			// 
 			// lblDomainCtrl
 			// 
@@ -469,11 +473,11 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 		}
 
 		/// <summary>
-		/// WriteToRegistry shows its own message box on failure and does not rethrow, so the wizard
-		/// still closes after a failed save. Organization and InstallDate are stored encrypted, as is the
+		/// WriteToRegistry shows its own message box on failure and returns false, so the wizard
+		/// stays open after a failed save. Organization and InstallDate are stored encrypted, as is the
 		/// password.
 		/// </summary>
-		private void WriteToRegistry()
+		private bool WriteToRegistry()
 		{
 			this.Cursor = Cursors.WaitCursor;
 
@@ -485,10 +489,8 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 
 			try 
 			{
-				// Only the password is trimmed before encryption. A password with leading or
-				// trailing spaces is therefore saved shortened, while the test used the untrimmed
-				// text.
-				encryptedPwd = Utilities.GetEncryptedString(txtPwd.Text.Trim());
+				// The password is stored as typed, as the test used it.
+				encryptedPwd = Utilities.GetEncryptedString(txtPwd.Text);
 				isoDateTime = Utilities.GetEncryptedString(DateTime.Now.ToString("s"));
 				encryptedOrg = Utilities.GetEncryptedString(_orgName);
 
@@ -505,10 +507,12 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 				regKey.SetValue("InstallDate", isoDateTime);
 
 				regKey.Close();
+				return true;
 			}
 			catch (Exception ex)
 			{
 				MessageBox.Show("Registry: " + ex.Message);
+				return false;
 			}
 			finally
 			{
@@ -557,8 +561,8 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 		}
 
 		/// <summary>
-		/// Input is validated again because the fields can be edited after a successful test. Next
-		/// stays enabled after such edits.
+		/// Input is validated again before the save. An edit after a successful test disables Next
+		/// until the next test.
 		/// </summary>
 		private void btnNext_Click(object sender, System.EventArgs e)
 		{
@@ -566,10 +570,11 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 			{
 				if (InputValidated())
 				{
-					WriteToRegistry();
-
-					Close();
-					_parentForm.Close();
+					if (WriteToRegistry())
+					{
+						Close();
+						_parentForm.Close();
+					}
 				}
 			}
 			catch (Exception ex)
@@ -578,6 +583,11 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 			}
 
 
+		}
+
+		private void txtSetting_TextChanged(object sender, System.EventArgs e)
+		{
+			btnNext.Enabled = false;
 		}
 
 		/// <summary>

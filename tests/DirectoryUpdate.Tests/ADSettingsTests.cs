@@ -1,8 +1,10 @@
 using System;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using AlviNor.DirectoryUpdate;
 using AlviNor.DirectoryUpdate.DirectorySetting;
+using Microsoft.Win32;
 using Xunit;
 
 /// <summary>
@@ -27,6 +29,9 @@ public class ADSettingsTests : IDisposable
 		_page.Dispose();
 		_owner.Dispose();
 	}
+
+	[DllImport("libc")]
+	private static extern int seteuid(uint euid);
 
 	private T Control<T>(string name)
 	{
@@ -96,6 +101,20 @@ public class ADSettingsTests : IDisposable
 	{
 		Fill("127.0.0.1", Hosts.ServiceAccount, Hosts.ServicePassword);
 		Click("btnTest");
+		Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\AlviNor\DirectoryUpdate");
+		string refused;
+		seteuid(65534); // nobody, who may not write the machine registry
+		try
+		{
+			refused = Click("btnNext");
+		}
+		finally
+		{
+			seteuid(0);
+		}
+		Assert.StartsWith("Registry: ", refused);
+		Assert.True(_page.Visible);
+
 		Assert.Equal("", Click("btnNext"));
 
 		Assert.True(_page.IsDisposed);
