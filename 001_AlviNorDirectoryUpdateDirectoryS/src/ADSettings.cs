@@ -433,13 +433,13 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 				if (regKey != null)
 				{
 					string encryptedPwd = "";
-					string encryptedData = "";
+					string serviceAccount = "";
 					string _pwd="";
 
 					try
 					{
 
-						encryptedData = Utilities.GetRegistryValue("ADUser");
+						serviceAccount = Utilities.GetRegistryValue("ADUser");
 						encryptedPwd = Utilities.GetRegistryValue("ADPwd");
 
 						DataProtector dp1 = new DataProtector(DataProtector.Store.USE_MACHINE_STORE);
@@ -461,7 +461,7 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 
 					txtDomainCtrl.Text = Utilities.GetRegistryValue("DomainController");
 					txtDomainName.Text = Utilities.GetRegistryValue("DomainName");
-					txtServiceAcct.Text = encryptedData;
+					txtServiceAcct.Text = serviceAccount;
 					  txtPwd.Text = _pwd;
 
 				}
@@ -527,15 +527,15 @@ namespace AlviNor.DirectoryUpdate.DirectorySetting
 		/// </summary>
 		private void btnTest_Click(object sender, System.EventArgs e)
 		{
-			string _adOrgName="";
+			string groupNames="";
 
 			if (InputValidated())
 			{
 				try 
 				{
-					_adOrgName = ADHelper.GetGroupNames(txtDomainCtrl.Text, txtDomainName.Text, txtServiceAcct.Text, txtPwd.Text);
+					groupNames = ADHelper.GetGroupNames(txtDomainCtrl.Text, txtDomainName.Text, txtServiceAcct.Text, txtPwd.Text);
 
-					if (IsAdminUser(_adOrgName))
+					if (IsAdminUser(groupNames))
 					{
 						MessageBox.Show(this, "Test completed successfully.", "Test Directory Settings", MessageBoxButtons.OK, MessageBoxIcon.Information);
 						btnNext.Enabled = true;
