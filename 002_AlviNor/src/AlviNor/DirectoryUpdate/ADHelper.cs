@@ -199,16 +199,16 @@ namespace AlviNor.DirectoryUpdate
         /// </summary>
         public static SearchResult FindOne(DirectorySearcher ds)
         {
-            SearchResult sr = null;
+            SearchResult first = null;
             ds.SizeLimit = 1;
-            using (SearchResultCollection r = ds.FindAll())
+            using (SearchResultCollection results = ds.FindAll())
             {
-                foreach (SearchResult r2 in r)
+                foreach (SearchResult result in results)
                 {
-                    sr = r2;
+                    first = result;
                     break;
                 }
-                return sr;
+                return first;
             }
         }
 
@@ -231,14 +231,12 @@ namespace AlviNor.DirectoryUpdate
                 else entry.Properties[propertyName].Clear();
         }
 
-        //Used to get a Schema Naming Context based on a DomainController and DomainName
+        //Used to get the LDAP path of the domain's naming context based on a DomainController and DomainName
         private static string GetLdapPath(string domainCtrl, string domainName)
         {
             // For "dc01" and "corp.example.com" this builds "dc01/DC=corp,DC=example,DC=com".
             string ret="";
-            string s = domainName;
-            char[] splitter = {char.Parse(".")};
-            string [] arrScope= s.Split(splitter);
+            string [] arrScope= domainName.Split('.');
 
             //Append it to the LDAP Path
             ret=domainCtrl + "/";
