@@ -73,7 +73,7 @@ namespace System.DirectoryServices
 					{
 						Call(delegate
 						{
-							connection.Connect(Server, 389);
+							connection.Connect(Server, LdapConnection.DEFAULT_PORT);
 							connection.Bind(LdapConnection.Ldap_V3, Username, Password);
 							return connection;
 						});
