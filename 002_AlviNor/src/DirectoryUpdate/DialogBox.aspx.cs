@@ -77,7 +77,7 @@ namespace DirectoryUpdate
 			return node.InnerText;
 		}
 		#endregion
-		#region GENERATED
+		#region Web Form Designer generated code
 		override protected void OnInit(EventArgs e)
 		{
 			//

@@ -129,7 +129,7 @@ namespace AlviNor.DirectoryUpdate
 			}
 		}
 
-		#region GENERATED
+		#region Web Form Designer generated code
 		protected override void OnInit(EventArgs e)
 		{
 			//

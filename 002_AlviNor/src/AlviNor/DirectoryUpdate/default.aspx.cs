@@ -608,7 +608,7 @@ namespace AlviNor.DirectoryUpdate
 				ADHelper.SetProperty(entry, property, list.SelectedValue);			
 		}
 		
-		#region GENERATED
+		#region Web Form Designer generated code
 		protected override void OnInit(EventArgs e)
 		{
 			//
