@@ -75,6 +75,9 @@ namespace System.DirectoryServices
 						{
 							connection.Connect(Server, LdapConnection.DEFAULT_PORT);
 							connection.Bind(LdapConnection.Ldap_V3, Username, Password);
+							// Novell binds a name without a password anonymously; ADSI refuses that logon.
+							if (!String.IsNullOrEmpty(Username) && !connection.Bound)
+								throw new LdapException("Invalid Credentials", LdapException.INVALID_CREDENTIALS, null);
 							return connection;
 						});
 					}

@@ -90,6 +90,8 @@ public class WebTests
 		SignIn("jdoe", "wrong");
 		Assert.Contains("Invalid user name or password!", page);
 		Assert.Contains("<span id=\"lblDomain\">corp</span>", page);
+		SignIn("jdoe", "");
+		Assert.Contains("Invalid user name or password!", page);
 		SignIn(@"CORP\jdoe", "User#2026pw");
 		Assert.Equal("/default.aspx", address.AbsolutePath);
 		Assert.Contains("Jane Doe", page);
